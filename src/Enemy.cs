@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Enemy : PoolableObject
+public class Enemy : Animal
 {
 	public enum Type
 	{

@@ -667,6 +667,7 @@ public class Player: MonoBehaviour
 		}
 
 		CurrAnimId = animId;
+		ActiveObjectId = (int)CurrAnimId;
 
 		if(AnimationObjList[(int)CurrAnimId] != null)
 		{

@@ -387,8 +387,7 @@ public class StaticObstacle : MonoBehaviour {
 				GetComponent<ObjectCleaner>().Clean();
 				break;
 		}
-		// BodyT must not be null here, so IDs without a body child fail at this line.
-		ObstaclePart part = BodyT.GetComponent<ObstaclePart>();
+		ObstaclePart part = BodyT ? BodyT.GetComponent<ObstaclePart>() : null;
 		if (part)
 		{
 			part.Deploy(5.0f);
