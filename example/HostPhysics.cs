@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The engine's 2D physics as far as the scripts need it, done by the host: dynamic bodies fall
-/// and move by their velocities (a body held by an enabled hinge stays), and colliders that meet
+/// and move by their velocities (a body that hangs by enabled hinges stays), and colliders that meet
 /// get the trigger or collision messages (enter, stay, exit), as does their body's object. Colliders
 /// of one body never meet, nor do two colliders without a body. Rotation is not taken into account.
 /// </summary>
@@ -20,8 +20,7 @@ public class HostPhysics
 	{
 		foreach (Rigidbody2D rb in Object.FindObjectsOfType<Rigidbody2D>())
 		{
-			HingeJoint2D hinge = rb.GetComponent<HingeJoint2D>();
-			if (rb.isKinematic || (hinge && hinge.enabled))
+			if (IsHeld(rb))
 				continue;
 			rb.velocity += new Vector2(0.0f, Gravity * dt);
 			rb.transform.position += (Vector3)(rb.velocity * dt);
@@ -65,6 +64,15 @@ public class HostPhysics
 		}
 		Touching = now;
 		return entered;
+	}
+
+	/// <summary>
+	/// A kinematic body, or one that hangs by an enabled hinge from a held body or from the world.
+	/// </summary>
+	static bool IsHeld(Rigidbody2D rb)
+	{
+		HingeJoint2D hinge = rb.GetComponent<HingeJoint2D>();
+		return rb.isKinematic || (hinge && hinge.enabled && (hinge.connectedBody == null || IsHeld(hinge.connectedBody)));
 	}
 
 	public static Rigidbody2D BodyOf(Collider2D c)

@@ -152,7 +152,7 @@ public class Scene
 		Pool(pools, ObjectPool.PoolType.FragmentSmoke, Smoke("FragmentSmoke"), 4);
 		Pool(pools, Vehichle.GetPoolType(Vehichle.Type.Type0), Bike(), Vehichle.NumInitObjects(Vehichle.Type.Type0));
 		Pool(pools, Vehichle.GetPoolType(Vehichle.Type.Type1), Jeep(), Vehichle.NumInitObjects(Vehichle.Type.Type1));
-		foreach (StaticObstacle.ID id in new[] { StaticObstacle.ID.TrafficLight, StaticObstacle.ID.Bin, StaticObstacle.ID.DistanceBoard, StaticObstacle.ID.SlantUpBeam, StaticObstacle.ID.WreckBall, StaticObstacle.ID.IronBall, StaticObstacle.ID.Rock })
+		foreach (StaticObstacle.ID id in new[] { StaticObstacle.ID.TrafficLight, StaticObstacle.ID.Bin, StaticObstacle.ID.TrafficCone, StaticObstacle.ID.Reel, StaticObstacle.ID.DistanceBoard, StaticObstacle.ID.SlantUpBeam, StaticObstacle.ID.WreckBall, StaticObstacle.ID.IronBall, StaticObstacle.ID.Rock })
 			Pool(pools, StaticObstacle.GetPoolType(id), Obstacle(id), 1);
 		Pool(pools, Enemy.GetPoolType(Enemy.Type.Type0), Cow(), 1);
 		poolsObj.SetActive(true);
@@ -245,9 +245,11 @@ public class Scene
 				so.RB = BodyPart(go, "lights", 0.0f, 2.5f, 0.6f, 2.0f).GetComponent<Rigidbody2D>();
 				break;
 			case StaticObstacle.ID.Bin:
+			case StaticObstacle.ID.TrafficCone:
+			case StaticObstacle.ID.Reel:
 				so.MyType = StaticObstacle.Type.Down;
 				Obj("minY", go.transform);
-				so.RB = BodyPart(go, "bin", 0.0f, 0.5f, 1.0f, 1.0f).GetComponent<Rigidbody2D>();
+				so.RB = BodyPart(go, id == StaticObstacle.ID.TrafficCone ? "cone" : id.ToString().ToLowerInvariant(), 0.0f, 0.5f, 1.0f, 1.0f).GetComponent<Rigidbody2D>();
 				Fragments(so, 3);
 				break;
 			case StaticObstacle.ID.DistanceBoard:
@@ -261,14 +263,17 @@ public class Scene
 				so.MyType = StaticObstacle.Type.Up;
 				go.AddComponent<HangingBeam>();
 				Body(go, true);
+				// The body hangs from a link, the link from a fixed hook; both hang by their hinges.
+				Rigidbody2D hook = Body(Obj("hook", go.transform, 0.0f, 2.0f), true);
 				GameObject link = Obj("link", go.transform, 0.0f, 1.5f, "ChainLink");
-				Body(link, true);
-				link.AddComponent<HingeJoint2D>();
+				Body(link, false);
+				link.AddComponent<HingeJoint2D>().connectedBody = hook;
 				Box(link, 0.3f, 1.0f, true);
 				bool isBeam = id == StaticObstacle.ID.SlantUpBeam;
 				GameObject body = BodyPart(go, isBeam ? "beam" : "crane", 0.0f, 0.0f, isBeam ? 5.0f : 1.5f, isBeam ? 0.5f : 1.5f);
 				body.GetComponent<BoxCollider2D>().isTrigger = false;
 				so.RB = body.GetComponent<Rigidbody2D>();
+				so.RB.isKinematic = false;
 				if (isBeam)
 				{
 					Obj("MidTop", body.transform, 0.0f, 0.25f);

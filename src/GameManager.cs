@@ -112,12 +112,11 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Points a warning at an obstacle that is coming up at height y, from the top or the bottom;
-	/// with hideOnScreen it goes once the obstacle is on screen.
+	/// Points a warning at an obstacle that is coming up at height y, from the top or the bottom,
+	/// until it is on screen.
 	/// </summary>
 	public void ShowWarningIndicator(float y, Transform target, bool isTop, bool hideOnScreen, Sprite icon)
 	{
-		if (hideOnScreen)
-			WarningTargets.Add(target);
+		WarningTargets.Add(target);
 	}
 }
