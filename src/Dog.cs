@@ -341,6 +341,7 @@ public class Dog : MonoBehaviour
 	{
 		if(IsJumpLocked && NearestCoinT == coinT) //Looks like this coin is removed while trying to go for it
 		{
+			IsJumpLocked = false;
 			TryLockingJump();
 		}
 	}

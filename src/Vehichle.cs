@@ -412,6 +412,7 @@ public class Vehichle : MonoBehaviour
   /// </summary>
   public void StopAtTrafficSignal()
   {
+    IsDecelerating = false;
     Speed = 0.0f;
     VehicleAhead = null;
   }
