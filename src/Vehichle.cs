@@ -408,7 +408,7 @@ public class Vehichle : MonoBehaviour
   }
 
   /// <summary>
-  /// Drops the vehicle ahead so Move no longer overwrites the zero speed.
+  /// Ends any braking and drops the vehicle ahead, so neither overwrites the zero speed.
   /// </summary>
   public void StopAtTrafficSignal()
   {

@@ -10,21 +10,21 @@ namespace UnityEngine
 {
 	public class AndroidJavaObject : IDisposable
 	{
-		private IntPtr handle, classHandle;
+		private IntPtr RawObject, RawClass;
 
 		public AndroidJavaObject(string className, params object[] args) : this(New(className, args), ClassOf(className)) { }
 
 		internal AndroidJavaObject(object obj, JavaClass cls)
 		{
-			handle = Add(obj);
-			classHandle = obj == cls ? handle : Add(cls);
+			RawObject = Add(obj);
+			RawClass = obj == cls ? RawObject : Add(cls);
 		}
 
-		internal object Java => Get(handle);
-		private JavaClass Class => (JavaClass)Get(classHandle);
+		internal object Java => Get(RawObject);
+		private JavaClass Class => (JavaClass)Get(RawClass);
 
-		public IntPtr GetRawObject() => handle;
-		public IntPtr GetRawClass() => classHandle;
+		public IntPtr GetRawObject() => RawObject;
+		public IntPtr GetRawClass() => RawClass;
 		public T Call<T>(string method, params object[] args) => As<T>(Invoke(Java, NameOf(Java), method, args));
 		public T CallStatic<T>(string method, params object[] args) => As<T>(Invoke(null, Class.Name, method, args));
 		public void CallStatic(string method, params object[] args) => Invoke(null, Class.Name, method, args);
@@ -32,7 +32,7 @@ namespace UnityEngine
 			As<T>(Class.Statics.TryGetValue(field, out var v) ? v : throw new MissingFieldException(Class.Name, field));
 		public void SetStatic<T>(string field, T value) => Class.Statics[field] = Unwrap(value);
 
-		public void Dispose() { Remove(handle); Remove(classHandle); }
+		public void Dispose() { Remove(RawObject); Remove(RawClass); }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
@@ -106,7 +106,7 @@ namespace UnityEngine
 		}
 
 		static readonly Dictionary<IntPtr, object> Handles = new();
-		private static long lastHandle;
+		private static long LastHandle;
 		static readonly Dictionary<string, JavaClass> Classes = new();
 
 		static readonly Dictionary<Type, string> Names = new()
@@ -152,12 +152,12 @@ namespace UnityEngine
 		internal static IntPtr Add(object obj)
 		{
 			if (obj == null) return IntPtr.Zero;
-			Handles[new IntPtr(++lastHandle)] = obj;
-			return new IntPtr(lastHandle);
+			Handles[new IntPtr(++LastHandle)] = obj;
+			return new IntPtr(LastHandle);
 		}
 
 		internal static object Get(IntPtr h) =>
-			h == IntPtr.Zero ? null : Handles.TryGetValue(h, out var o) ? o : throw new ObjectDisposedException("JNI handle " + h);
+			h == IntPtr.Zero ? null : Handles.TryGetValue(h, out var o) ? o : throw new ObjectDisposedException("JNI RawObject " + h);
 
 		internal static void Remove(IntPtr h) => Handles.Remove(h);
 
