@@ -16,11 +16,8 @@ public class Scene
 	public GameManager Game;
 	public Player Player;
 	public Dog Dog;
-	public MainCameraScript CameraScript;
 	public ParallaxManager Parallax;
 	public TextMesh FpsText;
-	public readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
-	public readonly List<Coin> Coins = new List<Coin>();
 	readonly HostPhysics Physics = new HostPhysics();
 	Transform PrefabRoot;
 
@@ -83,9 +80,7 @@ public class Scene
 	{
 		GameObject go = Obj("Coin", null, x, y);
 		Art(go, 0.5f, 0.5f);
-		Coin coin = go.AddComponent<Coin>();
-		Coins.Add(coin);
-		return coin;
+		return go.AddComponent<Coin>();
 	}
 
 	public Vehichle DeployVehicle(Vehichle.Type type, float x)
@@ -116,7 +111,7 @@ public class Scene
 		GameObject cam = Obj("Main Camera", null, 5.0f, 0.0f, "MainCamera");
 		cam.transform.position = new Vector3(5.0f, 0.0f, -10.0f);
 		cam.AddComponent<Camera>();
-		CameraScript = cam.AddComponent<MainCameraScript>();
+		cam.AddComponent<MainCameraScript>();
 		GameObject fps = Obj("FPS", cam.transform);
 		FpsText = fps.AddComponent<TextMesh>();
 		fps.AddComponent<FPSDisplayScript>();
@@ -165,7 +160,6 @@ public class Scene
 		pool.Prefab = prefab;
 		pool.NumInitObjects = count;
 		pools.Pools.Add(pool);
-		Prefabs[type.ToString()] = prefab;
 	}
 
 	GameObject Smoke(string name)
