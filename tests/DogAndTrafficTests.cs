@@ -9,10 +9,7 @@ namespace Tests
 	{
 		static Scene Started(bool mobi = false)
 		{
-			PlayerPrefs.DeleteAll();
-			if (mobi)
-				PlayerPrefs.SetInt("Utility_Mobi", 1);
-			Scene s = Scene.Build();
+			Scene s = Host.NewScene(mobi ? "Mobi" : null);
 			// One frame first, as in the start: the player's Start deploys the dog before the run.
 			s.Frame();
 			s.Game.StartGame();
@@ -21,7 +18,6 @@ namespace Tests
 
 		static float Gap(Scene s) => s.Player.transform.position.x - s.Dog.transform.position.x;
 		static string DogAnim(Scene s) => s.Dog.GetComponent<SkeletonAnimation>().AnimationName;
-		static int Posted(string name, Component on) => AkSoundEngine.Posted.Count(e => e.Name == name && e.Object == on.gameObject);
 		static Transform Pool(ObjectPool.PoolType type) => PoolManager.Instance.Pools.Find(p => p.Type == type).transform;
 		static bool Shown(Transform t, string child) => t.FindChild(child).gameObject.activeSelf;
 
@@ -42,7 +38,7 @@ namespace Tests
 			}
 			Assert.Equal(mobi ? "dog special powers" : "default", s.Dog.GetComponent<SkeletonAnimation>().skeleton.Skin);
 			Assert.Equal(mobi ? 2 : 1, s.Game.Coins);
-			Assert.Equal(s.Game.Coins, Posted("Pickupcoin", s.Dog));
+			Assert.Equal(s.Game.Coins, Host.Posts("Pickupcoin", s.Dog));
 			Assert.Equal(mobi, top > baseY + 0.5f);
 			Assert.Equal(baseY, s.Dog.transform.position.y);
 		}
@@ -124,7 +120,7 @@ namespace Tests
 			// 10 x 1.2 units a second; the tyre turns 60 degrees a unit.
 			Assert.Equal(x - 6.0f, jeep.transform.position.x, 3);
 			Assert.Equal(z + 360.0f, tyre.localRotation.eulerAngles.z, 1);
-			Assert.Equal(1, Posted("Loop_UtilityVehicle", jeep));
+			Assert.Equal(1, Host.Posts("Loop_UtilityVehicle", jeep));
 			Assert.Contains(Pool(ObjectPool.PoolType.TrailSmoke).Cast<Transform>(), t => t.gameObject.activeSelf);
 			Assert.Equal(0.0f, second.GetSpeed());
 			Assert.InRange(second.transform.position.x, 62.3f, 62.7f);
@@ -141,7 +137,7 @@ namespace Tests
 			Assert.True(second.GetSpeed() > 0.0f);
 			s.Run(4.0f);
 			Assert.False(jeep.gameObject.activeSelf);
-			Assert.Equal(1, Posted("Stop_Loop_UtilityVehicle", jeep));
+			Assert.Equal(1, Host.Posts("Stop_Loop_UtilityVehicle", jeep));
 		}
 
 		[Fact]
@@ -178,8 +174,8 @@ namespace Tests
 			Transform body = jeep.transform.FindChild("body");
 			// The car's colliders meet the jeep one after another from 0.32 s.
 			s.Run(0.4f);
-			Assert.Equal(1, Posted("VehicleCrash", jeep));
-			Assert.Equal(1, Posted("Stop_Loop_UtilityVehicle", jeep));
+			Assert.Equal(1, Host.Posts("VehicleCrash", jeep));
+			Assert.Equal(1, Host.Posts("Stop_Loop_UtilityVehicle", jeep));
 			Assert.NotEqual(0.0f, Camera.main.transform.position.y);
 			Assert.True(jeep.DustParticleObjRootT.FindChild("dust0").GetComponent<ParticleSystem>().isPlaying);
 			Assert.True(Shown(body, "base"));
@@ -192,7 +188,7 @@ namespace Tests
 			Assert.Equal(x, jeep.transform.position.x);
 			Assert.True(jeep.gameObject.activeSelf);
 			Assert.False(cow.gameObject.activeSelf);
-			Assert.Equal(1, Posted("Garbage_Hoardings_Crash", bin));
+			Assert.Equal(1, Host.Posts("Garbage_Hoardings_Crash", bin));
 			s.Run(1.0f);
 			Assert.False(jeep.gameObject.activeSelf);
 		}
@@ -209,8 +205,8 @@ namespace Tests
 			s.Run(0.2f);
 			Assert.False(bike.RB.isKinematic);
 			Assert.True(bike.transform.position.y > y);
-			Assert.Equal(1, Posted("VehicleCrash", bike));
-			Assert.Equal(1, Posted("Stop_Loop_Bike", bike));
+			Assert.Equal(1, Host.Posts("VehicleCrash", bike));
+			Assert.Equal(1, Host.Posts("Stop_Loop_Bike", bike));
 			s.Run(1.7f);
 			Assert.True(bike.gameObject.activeSelf);
 			s.Run(0.2f);

@@ -10,16 +10,12 @@ namespace Tests
 	{
 		static Scene New(bool start = true, bool helmet = false)
 		{
-			PlayerPrefs.DeleteAll();
-			if (helmet)
-				PlayerPrefs.SetInt("Utility_Helmet", 1);
-			Scene s = Scene.Build();
+			Scene s = Host.NewScene(helmet ? "Helmet" : null);
 			if (start)
 				s.Game.StartGame();
 			return s;
 		}
 
-		static int Posts(string name, Component on) => AkSoundEngine.Posted.Count(e => e.Name == name && e.Object == on.gameObject);
 
 		static Transform[] Kids(Component c) => c.transform.Cast<Transform>().ToArray();
 
@@ -61,7 +57,7 @@ namespace Tests
 
 			StaticObstacle ball = s.DeployObstacle(ID.WreckBall, 30.0f, 2.0f);
 			Assert.Equal(new Vector3(31.0f, 3.0f, 0.0f), ball.RB.transform.position);
-			Assert.Equal(1, Posts("Loop_pulleydanglin", ball));
+			Assert.Equal(1, Host.Posts("Loop_pulleydanglin", ball));
 		}
 
 		[Fact]
@@ -70,7 +66,7 @@ namespace Tests
 			Scene s = New(helmet: true);
 			StaticObstacle bin = s.DeployObstacle(ID.Bin, 8.0f, 0.0f);
 			const string crash = "Garbage_Hoardings_Crash";
-			for (int i = 0; i < 150 && Posts(crash, bin) == 0; ++i)
+			for (int i = 0; i < 150 && Host.Posts(crash, bin) == 0; ++i)
 				s.Frame();
 			Rigidbody2D body = bin.RB;
 			Assert.False(body.isKinematic);
@@ -85,7 +81,7 @@ namespace Tests
 				Assert.Equal(-45.0 + 30.0 * i, Math.Atan2(v.y, v.x) * 180.0 / Math.PI, 2);
 			}
 			bin.HandleJetHit(body.gameObject);
-			Assert.Equal(1, Posts(crash, bin));
+			Assert.Equal(1, Host.Posts(crash, bin));
 			s.Run(1.9f);
 			Assert.True(bin.gameObject.activeSelf);
 			s.Run(0.2f);
@@ -96,7 +92,7 @@ namespace Tests
 			Assert.True(body.isKinematic);
 			Assert.Equal(new Vector3(0.0f, 0.5f, 0.0f), body.transform.localPosition);
 			bin.HandleJetHit(body.gameObject);
-			Assert.Equal(2, Posts(crash, bin));
+			Assert.Equal(2, Host.Posts(crash, bin));
 		}
 
 		[Fact]
@@ -124,7 +120,7 @@ namespace Tests
 			so.HandleJetHit(body.gameObject);
 			Assert.False(link.GetComponent<HingeJoint2D>().enabled);
 			Assert.Same(link, so.GetComponent<HangingBeam>().BrokenObject);
-			Assert.Equal(1, Posts("PulleyCrash", so));
+			Assert.Equal(1, Host.Posts("PulleyCrash", so));
 			s.Run(0.5f);
 			Assert.True(body.position.y < y - 1.0f);
 
@@ -143,7 +139,7 @@ namespace Tests
 			Scene s = New();
 			StaticObstacle so = s.DeployObstacle(id, 20.0f, 0.0f);
 			so.HandleJetHit(so.RB.gameObject);
-			Assert.Equal(1, Posts(crash, so));
+			Assert.Equal(1, Host.Posts(crash, so));
 			Assert.Equal(id == ID.TrafficCone, !so.RB.isKinematic);
 			Assert.Equal(id == ID.TrafficCone, so.RB.GetComponent<SpriteRenderer>().enabled);
 			s.Run(2.1f);
@@ -158,7 +154,7 @@ namespace Tests
 			GameObject whole = board.transform.FindChild("board").gameObject, broken = board.transform.FindChild("board_broken").gameObject;
 			board.HandleJetHit(whole);
 			Assert.True(!whole.activeSelf && broken.activeSelf);
-			Assert.Equal(1, Posts("Garbage_Hoardings_Crash", board));
+			Assert.Equal(1, Host.Posts("Garbage_Hoardings_Crash", board));
 			board.GetComponent<ObjectCleaner>().Clean();
 			s.DeployObstacle(ID.DistanceBoard, 20.0f, 0.0f);
 			Assert.True(whole.activeSelf && !broken.activeSelf);

@@ -12,10 +12,7 @@ namespace Tests
 	{
 		static Scene Start(string utility = null)
 		{
-			PlayerPrefs.DeleteAll();
-			if (utility != null)
-				PlayerPrefs.SetInt("Utility_" + utility, 1);
-			Scene s = Scene.Build();
+			Scene s = Host.NewScene(utility);
 			s.Game.StartGame();
 			s.Frame();
 			return s;
