@@ -31,6 +31,7 @@ public class GameManager : MonoBehaviour
 	public List<Transform> WarningTargets = new List<Transform>();
 
 	Player PlayerScript;
+	MainCameraScript CameraScript;
 
 	void Awake()
 	{
@@ -39,7 +40,9 @@ public class GameManager : MonoBehaviour
 
 	void Update()
 	{
-		float maxX = Camera.main.GetComponent<MainCameraScript>().MaxX;
+		if (CameraScript == null)
+			CameraScript = Camera.main.GetComponent<MainCameraScript>();
+		float maxX = CameraScript.MaxX;
 		WarningTargets.RemoveAll(t => !t.gameObject.activeInHierarchy || t.position.x < maxX);
 	}
 
