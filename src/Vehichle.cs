@@ -343,7 +343,8 @@ public class Vehichle : MonoBehaviour
     // Stops coroutines from the previous use of this pooled object before starting a fresh Move.
     StopAllCoroutines();
     StartCoroutine(Move());
-    GetComponent<ObjectCleaner>().InitiateAutoClean();
+    if (Cleaner == null) { Cleaner = GetComponent<ObjectCleaner>(); }
+    Cleaner.InitiateAutoClean();
   }
 
   public void DeployAt(float x, float y)

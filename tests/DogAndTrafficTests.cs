@@ -194,6 +194,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Jeep_SetGoingAtARandomSpeed_WreckedIsCleanedFortyBehindTheCamera()
+		{
+			Scene s = Started();
+			s.Player.MakeGhost();
+			Vehichle jeep = PoolManager.Instance.FindInActiveObjectOfType(Vehichle.GetPoolType(Vehichle.Type.Type1)).GetComponent<Vehichle>();
+			jeep.transform.position = new Vector3(10.0f, -4.0f);
+			jeep.Deploy(4.0f, 7.0f);
+			jeep.HandleJetHit();
+			s.Run(0.3f);
+			Assert.True(Shown(jeep.transform.FindChild("body"), "base_wreck"));
+			float x = jeep.transform.position.x;
+			while (Camera.main.transform.position.x < x + 39.8f)
+				s.Frame();
+			Assert.True(jeep.gameObject.activeSelf);
+			s.Run(0.1f);
+			Assert.False(jeep.gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void Bike_HitIsKnockedUpOnce_AndCleanedTwoSecondsLater()
 		{
 			Scene s = Started();
