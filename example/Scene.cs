@@ -96,9 +96,9 @@ public class Scene
 		return StaticObstacle.DeployObstacle(x, y, id, ref topY).GetComponent<StaticObstacle>();
 	}
 
-	public Enemy DeployEnemy(float x)
+	public Enemy DeployEnemy(float x, Enemy.Type type = Enemy.Type.Type0)
 	{
-		Enemy enemy = PoolManager.Instance.FindInActiveObjectOfType(Enemy.GetPoolType(Enemy.Type.Type0)).GetComponent<Enemy>();
+		Enemy enemy = PoolManager.Instance.FindInActiveObjectOfType(Enemy.GetPoolType(type)).GetComponent<Enemy>();
 		enemy.transform.position = new Vector3(x, GroundY);
 		return enemy;
 	}
@@ -146,10 +146,12 @@ public class Scene
 		Pool(pools, ObjectPool.PoolType.TrailSmoke, Smoke("TrailSmoke"), 10);
 		Pool(pools, ObjectPool.PoolType.FragmentSmoke, Smoke("FragmentSmoke"), 4);
 		Pool(pools, Vehichle.GetPoolType(Vehichle.Type.Type0), Bike(), Vehichle.NumInitObjects(Vehichle.Type.Type0));
-		Pool(pools, Vehichle.GetPoolType(Vehichle.Type.Type1), Jeep(), Vehichle.NumInitObjects(Vehichle.Type.Type1));
-		foreach (StaticObstacle.ID id in new[] { StaticObstacle.ID.TrafficLight, StaticObstacle.ID.Bin, StaticObstacle.ID.TrafficCone, StaticObstacle.ID.Reel, StaticObstacle.ID.DistanceBoard, StaticObstacle.ID.SlantUpBeam, StaticObstacle.ID.WreckBall, StaticObstacle.ID.IronBall, StaticObstacle.ID.Rock })
+		for (Vehichle.Type type = Vehichle.Type.Type1; type < Vehichle.Type.NumTypes; ++type)
+			Pool(pools, Vehichle.GetPoolType(type), Jeep(type), Vehichle.NumInitObjects(type));
+		foreach (StaticObstacle.ID id in System.Enum.GetValues(typeof(StaticObstacle.ID)))
 			Pool(pools, StaticObstacle.GetPoolType(id), Obstacle(id), 1);
-		Pool(pools, Enemy.GetPoolType(Enemy.Type.Type0), Cow(), 1);
+		for (Enemy.Type type = Enemy.Type.Type0; type < Enemy.Type.None; ++type)
+			Pool(pools, Enemy.GetPoolType(type), Animal(type), 1);
 		poolsObj.SetActive(true);
 	}
 
@@ -170,9 +172,12 @@ public class Scene
 		return go;
 	}
 
-	GameObject Jeep()
+	/// <summary>
+	/// Every vehicle but the bike is built like the jeep (Type1).
+	/// </summary>
+	GameObject Jeep(Vehichle.Type type)
 	{
-		GameObject go = Vehicle("Jeep", Vehichle.Type.Type1, 4.0f);
+		GameObject go = Vehicle(type == Vehichle.Type.Type1 ? "Jeep" : type.ToString(), type, 4.0f);
 		Vehichle v = go.GetComponent<Vehichle>();
 		Transform body = go.transform.FindChild("body");
 		foreach (string part in new[] { "overlay", "base_wreck", "overlay_wreck" })
@@ -188,7 +193,9 @@ public class Scene
 			if (x > 0.0f)
 				tyre.AddComponent<TyreSmokeGenerator>();
 		}
-		Box(Obj("stopper", go.transform, -2.2f, 0.0f, "VStopper"), 0.4f, 1.0f, true).gameObject.AddComponent<VehichleStopper>();
+		// The stopper at the front meets the "VStopper" at the rear of the vehicle ahead.
+		Box(Obj("stopper", go.transform, -2.2f, 0.0f), 0.4f, 1.0f, true).gameObject.AddComponent<VehichleStopper>();
+		Box(Obj("rear", go.transform, 2.2f, 0.0f, "VStopper"), 0.4f, 1.0f, true);
 		Box(Obj("decelerator", go.transform, -6.0f, 0.0f), 1.0f, 1.0f, true).gameObject.AddComponent<VehichleDecelerator>();
 		GameObject dust = Obj("dust", go.transform);
 		v.DustParticleObjRootT = dust.transform;
@@ -282,9 +289,10 @@ public class Scene
 					body.AddComponent<HingeJoint2D>().connectedBody = link.GetComponent<Rigidbody2D>();
 				}
 				break;
+			case StaticObstacle.ID.SlantDownWood:
 			case StaticObstacle.ID.IronBall:
 				so.MyType = StaticObstacle.Type.Full;
-				Box(Art(Obj("ball", go.transform, 0.0f, 0.0f, "Obstacle"), 1.0f, 1.0f).gameObject, 1.0f, 1.0f, true);
+				Box(Art(Obj(id == StaticObstacle.ID.IronBall ? "ball" : "wood", go.transform, 0.0f, 0.0f, "Obstacle"), 1.0f, 1.0f).gameObject, 1.0f, 1.0f, true);
 				Fragments(so, 4);
 				break;
 			case StaticObstacle.ID.Rock:
@@ -326,12 +334,16 @@ public class Scene
 		}
 	}
 
-	GameObject Cow()
+	/// <summary>
+	/// Every enemy is built like the cow (Type0); Type3 is a beetle, its collider tagged "Beetle".
+	/// </summary>
+	GameObject Animal(Enemy.Type type)
 	{
-		GameObject go = Obj("Cow", PrefabRoot);
+		bool beetle = type == Enemy.Type.Type3;
+		GameObject go = Obj(type == Enemy.Type.Type0 ? "Cow" : beetle ? "Beetle" : type.ToString(), PrefabRoot);
 		Body(go, true);
-		go.AddComponent<Enemy>().EnemyType = Enemy.Type.Type0;
-		Box(Art(Obj("body", go.transform, 0.0f, 0.8f, "Enemy"), 2.0f, 1.5f).gameObject, 2.0f, 1.5f, true);
+		go.AddComponent<Enemy>().EnemyType = type;
+		Box(Art(Obj("body", go.transform, 0.0f, 0.8f, beetle ? "Beetle" : "Enemy"), 2.0f, 1.5f).gameObject, 2.0f, 1.5f, true);
 		return go;
 	}
 
@@ -392,12 +404,15 @@ public class Scene
 
 	void BuildParallax()
 	{
-		GameObject go = Obj("Parallax", null);
+		// Under the camera: the layers scroll back against the view, which follows the player.
+		GameObject go = Obj("Parallax", Camera.main.transform);
 		go.SetActive(false);
 		ParallaxConfiguration config = go.AddComponent<ParallaxConfiguration>();
 		config.BreakProbability.AddRange(new[] { 0.3f, 0.0f });
 		Parallax = go.AddComponent<ParallaxManager>();
-		Parallax.ColorList.AddRange(new[] { new Color(1.0f, 0.9f, 0.7f), new Color(0.4f, 0.3f, 0.6f), new Color(0.1f, 0.1f, 0.3f) });
+		// Day to night and back: seven colours, so the cycle reaches its step 5 (lights and lamps on).
+		Color day = new Color(1.0f, 0.9f, 0.7f), dusk = new Color(0.4f, 0.3f, 0.6f), night = new Color(0.1f, 0.1f, 0.3f);
+		Parallax.ColorList.AddRange(new[] { day, dusk, night, new Color(0.05f, 0.05f, 0.2f), night, dusk, day });
 
 		GameObject city = Obj("City", PrefabRoot);
 		city.AddComponent<ParallaxSegment>();

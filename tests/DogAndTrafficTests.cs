@@ -54,11 +54,13 @@ namespace Tests
 			Assert.Equal(2.0f, s.Player.transform.position.x - s.Dog.transform.position.x, 1);
 		}
 
-		[Fact]
-		public void Dog_RunsToBarkAtAnEnemy_TiresWhileThePlayerIsDown_CatchesUpOnRespawn()
+		[Theory]
+		[InlineData(Enemy.Type.Type0)]
+		[InlineData(Enemy.Type.Type3)]
+		public void Dog_RunsToBarkAtAnEnemyOrBeetle_TiresWhileThePlayerIsDown_CatchesUpOnRespawn(Enemy.Type type)
 		{
 			Scene s = Started();
-			Enemy cow = s.DeployEnemy(20.0f);
+			Enemy cow = s.DeployEnemy(20.0f, type);
 			s.Run(3.5f);
 			float x = s.Dog.transform.position.x;
 			Assert.Equal("bark", DogAnim(s));
@@ -152,6 +154,8 @@ namespace Tests
 			Assert.Same(a, b.VehicleAhead);
 			Assert.Same(b, a.VehicleBehind);
 			Assert.Equal(v, b.GetSpeed());
+			// Its stopper, 2.2 ahead, met the other's rear, 2.2 behind it: just behind the 4 wide jeep.
+			Assert.InRange(b.transform.position.x - a.transform.position.x, 4.0f, 4.8f);
 			a.Halt();
 			s.Run(0.5f);
 			Assert.InRange(a.GetSpeed(), 0.3f * v, 0.7f * v);
@@ -161,6 +165,19 @@ namespace Tests
 			Assert.Equal(0.0f, b.GetSpeed());
 			Assert.Equal(ax, a.transform.position.x);
 			Assert.Equal(bx, b.transform.position.x);
+		}
+
+		[Fact]
+		public void Vehicles_OfEveryType_PostTheirEngineLoopByType()
+		{
+			Scene s = Started();
+			string[] loops = { "Loop_Bike", "Loop_UtilityVehicle", "Loop_UtilityVehicle", "Loop_UtilityVehicle", "Loop_LargeVehicle", "Loop_LargeVehicle", null };
+			for (Vehichle.Type t = Vehichle.Type.Type0; t < Vehichle.Type.NumTypes; ++t)
+			{
+				Vehichle v = s.DeployVehicle(t, 30.0f + 10.0f * (int)t);
+				Assert.Equal(t, v.MyType);
+				Assert.Equal(loops[(int)t], AkSoundEngine.Posted.Where(e => e.Object == v.gameObject).Select(e => e.Name).SingleOrDefault());
+			}
 		}
 
 		[Fact]

@@ -18,6 +18,7 @@ namespace Tests
 
 
 		static Transform[] Kids(Component c) => c.transform.Cast<Transform>().ToArray();
+		static float OnScreen(Transform t) => t.position.x - Camera.main.transform.position.x;
 
 		[Fact]
 		public void Deploy_DownSitsOnTheBottom_WarnsButNotForRocks_CleansOffScreen()
@@ -28,9 +29,12 @@ namespace Tests
 			// The screen bottom -5 plus 0.3.
 			Assert.Equal(-4.7f, bin.position.y, 3);
 			Assert.Equal(bin.position.y, top, 3);
+			Transform wood = StaticObstacle.DeployObstacle(-10.0f, 3.0f, ID.SlantDownWood, ref top).transform;
+			Assert.Equal(9999.0f, top);
+			top = 0.0f;
 			StaticObstacle.DeployObstacle(-10.0f, 3.0f, ID.Rock, ref top);
 			Assert.Equal(9999.0f, top);
-			Assert.Equal(new[] { bin }, s.Game.WarningTargets);
+			Assert.Equal(new[] { bin, wood }, s.Game.WarningTargets);
 			// Cleaned once the camera passes x = 10, 20 ahead of the bin.
 			s.Run(1.0f);
 			Assert.True(bin.gameObject.activeSelf);
@@ -212,7 +216,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Parallax_BuildsScrollsAndWrapsLayers_HidesOnTheBeach_Freezes()
+		public void Parallax_BuildsLayersThatScrollBackSlowerThanTheRoad_Wraps_HidesOnTheBeach_Freezes()
 		{
 			Scene s = New();
 			s.Frame();
@@ -230,23 +234,28 @@ namespace Tests
 			for (int i = 1; i < xs.Length; ++i)
 				Assert.InRange(xs[i] - xs[i - 1], 7.89f, 7.99f);
 
-			s.Parallax.IsBeachOn = true;
-			s.Run(10.0f);
-			Assert.All(segs, t => Assert.False(t.gameObject.activeSelf));
-			Assert.All(Kids(hills), t => Assert.True(t.gameObject.activeSelf));
-
+			// On screen the layers go back 0.5 and 1.0 a second, the road 4.5.
 			Transform front = Kids(hills).OrderBy(t => t.position.x).Last();
-			float x0 = front.position.x;
+			float x0 = OnScreen(front);
+			s.Run(1.0f);
+			Assert.Equal(x0 - 1.0f, OnScreen(front), 3);
+			x0 = OnScreen(front);
 			hills.Freeze();
 			s.Run(0.5f);
-			Assert.Equal(x0, front.position.x);
+			Assert.Equal(x0, OnScreen(front), 3);
 			hills.UnFreeze();
 			s.Run(0.5f);
-			Assert.Equal(x0 - 0.5f, front.position.x, 3);
+			Assert.Equal(x0 - 0.5f, OnScreen(front), 3);
+
+			// A city segment wraps every 16 s on screen.
+			s.Parallax.IsBeachOn = true;
+			s.Run(96.0f);
+			Assert.All(segs, t => Assert.False(t.gameObject.activeSelf));
+			Assert.All(Kids(hills), t => Assert.True(t.gameObject.activeSelf));
 		}
 
 		[Fact]
-		public void Parallax_ColoursStepEvery20s_LampsGoOff_AdSpotsTakeTheSprite()
+		public void Parallax_ColoursStepEvery20s_LampsGoOffAndComeBackAtStep5_AdSpotsTakeTheSprite()
 		{
 			Scene s = New(start: false);
 			s.Run(10.02f);
@@ -257,6 +266,10 @@ namespace Tests
 			s.Run(14.0f);
 			Assert.All(imgs, r => Assert.Equal(0.34f, r.color.r, 2));
 			Assert.All(UnityEngine.Object.FindObjectsOfType<StreetLamp>(), l => Assert.False(l.GetComponent<SpriteRenderer>().enabled));
+			// Step 5 starts at 100 s: lamps on, the lights fade in over 3 s.
+			s.Run(79.5f);
+			Assert.All(UnityEngine.Object.FindObjectsOfType<StreetLamp>(), l => Assert.True(l.GetComponent<SpriteRenderer>().enabled));
+			Assert.All(UnityEngine.Object.FindObjectsOfType<LightFader>(), f => Assert.InRange(f.GetComponent<SpriteRenderer>().color.a, 0.95f, 1.0f));
 
 			Sprite ad = new Sprite();
 			ParallaxLayer city = s.Parallax.Layers[0];

@@ -295,15 +295,11 @@ namespace Tests
 		{
 			Scene s = Start();
 			s.Player.SetPickUpPower(PT.Jet);
-			Enemy cow = s.DeployEnemy(10);
+			Enemy cow = s.DeployEnemy(10), beetle = s.DeployEnemy(14, Enemy.Type.Type3);
 			s.Run(0.6f);
 			Assert.Equal(-100, cow.transform.position.x);
 			Assert.True(Posted("ObstacleBreak"));
-			// The scene has no beetle: a bare one, its collider on a child.
-			GameObject beetle = new GameObject("Beetle"), part = new GameObject("b") { tag = "Beetle" };
-			part.transform.parent = beetle.transform;
-			s.Player.HandleCollision(part.AddComponent<BoxCollider2D>());
-			Assert.False(beetle.activeSelf);
+			Assert.False(beetle.gameObject.activeSelf);
 			Assert.False(s.Game.IsPlayerKnockedOut);
 		}
 
