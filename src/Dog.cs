@@ -253,6 +253,8 @@ public class Dog : MonoBehaviour
 			Anim.timeScale = 4f;
 			break;
 		case DogState.RunTowardsEnemy:
+			MyTransform.position = new Vector3(MyTransform.position.x, BaseY, MyTransform.position.z);
+			TrailObj.SetActive(false);
 			Anim.loop = true;
 			Anim.AnimationName = RunAnimName;
 			Anim.timeScale = 4f;

@@ -30,6 +30,7 @@ public class Rock : MonoBehaviour {
 		GetComponent<ObstaclePart>().Deploy(0.1f);
 		StopAllCoroutines(); //Run before IsBlinkCoroutineRunning = false. Premature disabling of the OffCollider would cause the combo to break
 		IsBlinkCoroutineRunning = false;
+		IsBeamTouchCheckerCoroutineRunning = false;
 		IsActive = true;
 	}
 

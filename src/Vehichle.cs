@@ -129,8 +129,8 @@ public class Vehichle : MonoBehaviour
   }
 
   /// <summary>
-  /// Runs until wrecked or halted; while following, speed is copied from the vehicle ahead each
-  /// frame so the queue moves as one.
+  /// Runs until wrecked, or halted and eased to rest; while following, speed is copied from the
+  /// vehicle ahead each frame so the queue moves as one.
   /// </summary>
   IEnumerator Move()
   {
@@ -149,6 +149,11 @@ public class Vehichle : MonoBehaviour
     if (Halted)
     {
       StartCoroutine(Decelerate(0.0f));
+      while (Speed > 0.0f && !IsWrecked)
+      {
+        MyTransform.position -= new Vector3(Speed * Time.deltaTime, 0.0f, 0.0f);
+        yield return null;
+      }
     }
     
     yield break;

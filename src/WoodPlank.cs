@@ -77,6 +77,7 @@ public class WoodPlank : MonoBehaviour
       if (Mathf.Abs(a.x) < 0.08f)
       {
         gameObject.GetComponent<HingeJoint2D>().anchor = new Vector2(0.0f, a.y);
+        AnchorList[0] = new Vector2(0.0f, a.y);
       }
     }
   }

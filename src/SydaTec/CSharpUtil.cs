@@ -97,7 +97,9 @@ namespace SydaTec
 			{
 				return dictionary;
 			}
-			AndroidJavaObject keyIterator =  hm.Call<AndroidJavaObject>("keySet").Call<AndroidJavaObject>("iterator");
+			AndroidJavaObject keySet = hm.Call<AndroidJavaObject>("keySet");
+			AndroidJavaObject keyIterator =  keySet.Call<AndroidJavaObject>("iterator");
+			keySet.Dispose();
 			if(keyIterator == null) 
 			{
 				return dictionary;
@@ -109,6 +111,7 @@ namespace SydaTec
 				String value = hm.Call<String>("get", key);
 				dictionary.Add(key, value);
 			}
+			keyIterator.Dispose();
 			return dictionary;
 		}
 
@@ -117,11 +120,17 @@ namespace SydaTec
 			AndroidJavaClass arrayClass = new AndroidJavaClass("java.lang.reflect.Array");
 			// Builds a Java String[] of the same length through reflection, then fills each slot
 			// with a new Java string.
-			AndroidJavaObject arrayObject = arrayClass.CallStatic<AndroidJavaObject>("newInstance", new AndroidJavaClass("java.lang.String"), values.Length);
+			AndroidJavaClass stringClass = new AndroidJavaClass("java.lang.String");
+			AndroidJavaObject arrayObject = arrayClass.CallStatic<AndroidJavaObject>("newInstance", stringClass, values.Length);
+			stringClass.Dispose();
 			for (int i = 0; i < values.Length; i++) 
 			{
-				arrayClass.CallStatic("set", arrayObject, i, new AndroidJavaObject("java.lang.String", values[i]));
+				using (AndroidJavaObject value = new AndroidJavaObject("java.lang.String", values[i]))
+				{
+					arrayClass.CallStatic("set", arrayObject, i, value);
+				}
 			}
+			arrayClass.Dispose();
 			return arrayObject;
 		}
 
