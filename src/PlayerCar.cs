@@ -1,15 +1,10 @@
 using UnityEngine;
-using UnityEngine.UI;
-using System.Collections.Generic;
-using System.Xml.Serialization;
 
 
 /// <summary>
 /// Tags other than the three cases are ignored.
 /// </summary>
 public class PlayerCar : MonoBehaviour {
-  static Dictionary<string, int> pb;
-
   void OnTriggerEnter2D(Collider2D collider) {
     switch (collider.tag) {
       case "Enemy": 

@@ -209,12 +209,3 @@ namespace UnityEngine
 		public static void DeleteAll() { Ints.Clear(); }
 	}
 }
-
-// src/PlayerCar.cs names this namespace; a namespace of another assembly is seen only through a type.
-namespace UnityEngine.UI
-{
-	public class Text : Component
-	{
-		public string text;
-	}
-}
