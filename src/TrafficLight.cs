@@ -15,9 +15,9 @@ public class TrafficLight : MonoBehaviour
 		None = NumStates
 	}
 	/// <summary>
-	/// NumStates doubles as None, so a disabled light reports no state.
+	/// Starts at None, and a disabled light goes back to it, so it reports no state.
 	/// </summary>
-	private State MyState = State.NumStates;
+	private State MyState = State.None;
 	
 	private Vehichle VScript;
 	private BoxCollider2D BoxCollider;
@@ -110,7 +110,7 @@ public class TrafficLight : MonoBehaviour
 	private void OnDisable()
 	{
 		VScript = null;
-		MyState = State.NumStates;
+		MyState = State.None;
 		StopAllCoroutines();
 	}
 
