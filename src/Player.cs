@@ -498,10 +498,6 @@ public class Player: MonoBehaviour
 
 	IEnumerator	Controller()
 	{
-		float t = 0.0f;
-
-        DifficultyManager diffMgr = DifficultyManager.Instance;
-
         while(!MyGameManager.IsGameStarted)
             yield return null;
 
@@ -541,8 +537,6 @@ public class Player: MonoBehaviour
             {
                 ExecuteState(xVel / 0.02f * Time.deltaTime);
             }
-
-			t += Time.deltaTime;
 
 			yield return null;
 		}

@@ -33,17 +33,13 @@ public class TyreSmokeGenerator : MonoBehaviour
 
 	private IEnumerator CreateSmokeTrail()
 	{
-		float dt = 0f;
 		while (true)
 		{
 			GameObject smoke = PoolManager.Instance.FindInActiveObjectOfType(ObjectPool.PoolType.TrailSmoke);
 			TrailSmoke smokeScript = smoke.GetComponent<TrailSmoke>();
 			// Jet puffs are deployed at twice the tyre-smoke size.
 			smokeScript.Deploy(MyTransform.position, IsJetSmoke ? 2f : 1f, false);
-			float min = 0.05f;
-			float max = 0.1f;
-			dt = Random.Range(min, max);
-			yield return new WaitForSeconds(dt);
+			yield return new WaitForSeconds(Random.Range(0.05f, 0.1f));
 		}
 	}
 }

@@ -201,8 +201,6 @@ public class Vehichle : MonoBehaviour
   {
     if (IsActive && !IsAccelerating)
     {
-      float t = 0.0f;
-      float startSpeed = Speed;
       IsAccelerating = true;
       while (Speed < MaxSpeed && IsAccelerating)
       {
