@@ -16,8 +16,8 @@ public class ColorSetter : MonoBehaviour
 	/// </summary>
 	public void SetRandomColor()
 	{
-		Color tmp = ColorList[Random.Range(0, ColorList.Count)];
-		GetComponent<SpriteRenderer>().color = tmp;
-		transform.parent.FindChild("base_wreck").GetComponent<SpriteRenderer>().color = tmp;
+		Color color = ColorList[Random.Range(0, ColorList.Count)];
+		GetComponent<SpriteRenderer>().color = color;
+		transform.parent.FindChild("base_wreck").GetComponent<SpriteRenderer>().color = color;
 	}
 }

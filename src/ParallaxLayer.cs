@@ -72,7 +72,7 @@ public class ParallaxLayer : MonoBehaviour
     {
       foreach (GameObject prefab in prefabList)
       {
-        GameObject obj = (GameObject)Instantiate(prefab);
+        GameObject obj = Instantiate(prefab);
         obj.transform.position = new Vector3(x, obj.transform.position.y, obj.transform.position.z);
         obj.transform.parent = this.transform;
         SegTList.Add(obj.transform);

@@ -1381,8 +1381,8 @@ public class Player: MonoBehaviour
                 case AnimId.FlyLookingAtDog:
                 case AnimId.FlyWaving:
                 case AnimId.HeadStart:
-                    Spine.Unity.SkeletonAnimation raju_run_temp = AnimationObjList[i].GetComponent<Spine.Unity.SkeletonAnimation>();
-                    raju_run_temp.skeleton.SetSkin( isOn ? "helmet" : "default");
+                    Spine.Unity.SkeletonAnimation skelAnim = AnimationObjList[i].GetComponent<Spine.Unity.SkeletonAnimation>();
+                    skelAnim.skeleton.SetSkin( isOn ? "helmet" : "default");
                 break;
             }
         }
